@@ -87,6 +87,7 @@ namespace WelbeVel.iCloud
             ISN_GameSaves.ActionSavesFetched -= Singleton<iCloudGameSaving>.instance.OnCloudDataReceivedAction;
             if (data.SavedGames.Count == 0)
             {
+                dataLoaded = true;
                 return;
             }
 
