@@ -16,14 +16,20 @@ public class IAPTests
 
     public IAPTests()
     {
-        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-            typeof(vg_IAPManagers).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        ForgetStore();
         UnityPurchasing.approvePurchases = false;
         Application.platform = RuntimePlatform.LinuxPlayer;
         Console.SetOut(log);
         manager.products.Add(new vg_IAPManagers.IAPProduct { productID = "coins", price = 0.99f, readableName = "Coins" });
         manager.products.Add(new vg_IAPManagers.IAPProduct { productID = "no_ads", productType = ProductType.NonConsumable, price = 2.5f, readableName = "No ads" });
         manager.onFailPurchase.AddListener((message, product) => failed.Add(product.productID + ": " + message));
+    }
+
+    /// The store controller is static in vg_IAPManagers: forget it, so that the store is not initialized.
+    static void ForgetStore()
+    {
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+            typeof(vg_IAPManagers).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     void StartStore()
@@ -38,7 +44,7 @@ public class IAPTests
         StartStore();
         Assert.Contains("OnInitialized: PASS", log.ToString());
 
-        typeof(vg_IAPManagers).GetField("m_StoreController", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        ForgetStore();
         vg_IAPManagers empty = Scene.Make<vg_IAPManagers>();
         List<string> reasons = new List<string>();
         empty.onInitializeFail.AddListener(reasons.Add);
