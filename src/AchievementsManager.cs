@@ -162,10 +162,12 @@ public class AchievementsManager : Singleton<AchievementsManager>
             string GlobalID = SocialManager.instance.GetAchievementGlobalID(tmp.id);
             if (GlobalID == string.Empty)
                 continue;
-            tmp.myAchievement = achievements[achievements.FindIndex(item =>
+            tmp.myAchievement = achievements.Find(item =>
                         {
                             return item.GlobalID == GlobalID;
-                        })];
+                        });
+            if (tmp.myAchievement == null)
+                continue;
 
             if (Iachievements[i].completed)
             {
@@ -240,7 +242,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
 		Debug.Log( SocialManager.instance.GetAchievementID( achievement.GlobalID ) + ". overwrite :" + overwrite );
         if (overwrite)
         {
-            float onePercent = (100.0f / achievement.endPoints);
+            float onePercent = (100.0f / (achievement.endPoints - achievement.startPoints));
             UnityEngine.Social.ReportProgress(SocialManager.instance.GetAchievementID( achievement.GlobalID ), (int)(points * onePercent), (bool success) =>
                 {
                     if (!success)

@@ -85,13 +85,15 @@ public class AchievementsTests
     }
 
     [Fact]
-    public void SyncMapsServiceAchievementsSkipsUnmappedAndCountsRewardsToClaim()
+    public void SyncMapsServiceAchievementsSkipsUnmappedOrUnlistedAndCountsRewardsToClaim()
     {
         Social.ReportProgress("id_park", 100, success => { });
         Social.ReportProgress("id_win", 100, success => { });
         Social.ReportProgress("id_drive", 40, success => { });
         Social.achievements["id_play"] = new UnityEngine.SocialPlatforms.Achievement { id = "id_play", hidden = true };
         Social.ReportProgress("unmapped", 100, success => { });
+        social.achievementIDs.Add(new SocialManager.AchievementID { GlobalID = "dropped", id = "id_dropped" });
+        Social.ReportProgress("id_dropped", 100, success => { });
         manager.achievements[3].rewardClaimed = true;
         Scene.Send("Awake", loadingScreen, social, manager);
         List<string> heard = new List<string>();
