@@ -33,13 +33,13 @@ public class iCloudTests
         iCloudGameSaving.SetInt("money", 1500);
         iCloudGameSaving.SetInt("money", 1600);
         iCloudGameSaving.SetFloat("volume", 0.75f);
-        iCloudGameSaving.SetString("name", "Speedy");
+        iCloudGameSaving.SetString("name", "Zoë");
         iCloudGameSaving.SetObject("cars", new List<string> { "mini", "truck" });
         iCloudGameSaving.SetData("raw", new byte[] { 1, 2, 3 });
 
         Assert.Equal(1600, iCloudGameSaving.GetInt("money", -1));
         Assert.Equal(0.75f, iCloudGameSaving.GetFloat("volume", -1));
-        Assert.Equal("Speedy", iCloudGameSaving.GetString("name", null));
+        Assert.Equal("Zoë", iCloudGameSaving.GetString("name", null));
         Assert.Equal(new[] { "mini", "truck" }, iCloudGameSaving.GetObject<List<string>>("cars"));
         Assert.Equal(new byte[] { 1, 2, 3 }, iCloudGameSaving.GetByteArray("raw"));
     }
@@ -92,6 +92,31 @@ public class iCloudTests
 
         iCloudGameSaving.ClearSaveData();
         Assert.Empty(Cloud());
+        iCloudGameSaving.SaveData();
+        Assert.Empty(Cloud());
+    }
+
+    [Theory]
+    [InlineData("GameSaveData")]
+    [InlineData("OtherGame")]
+    [InlineData(null)]
+    public void SaveAskedForWhileTheCloudIsLoadingIsDoneOnceItHasLoaded(string savedGame)
+    {
+        if (savedGame != null)
+            ISN_GameSaves.Instance.games[savedGame] = iCloudGameSaving.ObjectToByteArray(new Dictionary<string, byte[]> { { "money", BitConverter.GetBytes(500) } });
+        Action<GK_FetchResult> saveDuringLoad = null;
+        saveDuringLoad = fetched =>
+        {
+            ISN_GameSaves.ActionSavesFetched -= saveDuringLoad;
+            iCloudGameSaving.SetInt("money", 900);
+            iCloudGameSaving.SaveData();
+        };
+        ISN_GameSaves.ActionSavesFetched += saveDuringLoad;
+
+        Scene.Send("Awake", saving);
+
+        Assert.Equal(900, BitConverter.ToInt32(Cloud()["money"], 0));
+        Assert.Contains("saved True", heard);
     }
 
     [Fact]

@@ -88,6 +88,11 @@ namespace WelbeVel.iCloud
             if (data.SavedGames.Count == 0)
             {
                 dataLoaded = true;
+                if (loadAndSave)
+                {
+                    loadAndSave = false;
+                    SaveData();
+                }
                 return;
             }
 
@@ -103,6 +108,11 @@ namespace WelbeVel.iCloud
             {
                 //no saved data from cloud
                 dataLoaded = true;
+                if (loadAndSave)
+                {
+                    loadAndSave = false;
+                    SaveData();
+                }
             }
 
             Debug.Log("================== OnCloudDataReceivedAction: " + (saveData != null ? "true" : "false") + " dataLoaded: " + dataLoaded + "======================");
@@ -115,9 +125,10 @@ namespace WelbeVel.iCloud
         {
             remoteData = ByteArrayToObject<Dictionary<string, byte[]>>(data.SavedGame.Data) ?? localdata ?? new Dictionary<string, byte[]>();
             Debug.Log("================== Data loaded === loadAndSave: " + loadAndSave + "======================");
-            if (loadAndSave && dataLoaded)
+            if (loadAndSave)
             {
                 loadAndSave = false;
+                dataLoaded = true;
                 SaveData();
             }
             else
@@ -171,6 +182,8 @@ namespace WelbeVel.iCloud
         /// </summary>
         public static void ClearSaveData()
         {
+            Singleton<iCloudGameSaving>.instance.localdata.Clear();
+            Singleton<iCloudGameSaving>.instance.remoteData.Clear();
             ISN_GameSaves.Instance.SaveGame(ObjectToByteArray(new Dictionary<string, byte[]>()), "GameSaveData");
         }
 
@@ -223,7 +236,7 @@ namespace WelbeVel.iCloud
         /// <param name="Value">Value.</param>
         public static void SetString(string key, string Value)
         {
-            SetData(key, System.Text.ASCIIEncoding.ASCII.GetBytes(Value));
+            SetData(key, System.Text.UTF8Encoding.UTF8.GetBytes(Value));
         }
         /// <summary>
         /// Sets the object.
@@ -312,7 +325,7 @@ namespace WelbeVel.iCloud
             {
                 try
                 {
-                    return System.Text.ASCIIEncoding.ASCII.GetString(Singleton<iCloudGameSaving>.instance.localdata[key]);
+                    return System.Text.UTF8Encoding.UTF8.GetString(Singleton<iCloudGameSaving>.instance.localdata[key]);
                 }
                 catch
                 {
