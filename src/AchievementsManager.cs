@@ -156,7 +156,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
         {
             AchievementsManager.SocialAchievement tmp = new AchievementsManager.SocialAchievement();
             tmp.id = Iachievements[i].id;
-            tmp.percentCompleted = (double)Iachievements[i].percentCompleted;
+            tmp.percentCompleted = Iachievements[i].percentCompleted;
 
             tmp.lastReportedDate = Iachievements[i].lastReportedDate;
             string GlobalID = SocialManager.instance.GetAchievementGlobalID(tmp.id);
@@ -233,9 +233,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
 
     private void HandleAchievement(Achievement achievement, int points, bool overwrite = false)
     {
-        bool authenticated = UnityEngine.Social.localUser.authenticated;
-
-        if (!authenticated)
+        if (!UnityEngine.Social.localUser.authenticated)
         {
             return;
         }

@@ -423,9 +423,7 @@ namespace WelbeVel.iCloud
                 BinaryFormatter binForm = new BinaryFormatter();
                 memStream.Write(arrBytes, 0, arrBytes.Length);
                 memStream.Seek(0, SeekOrigin.Begin);
-                object obj = (object)binForm.Deserialize(memStream);
-
-                return obj;
+                return binForm.Deserialize(memStream);
             }
             catch
             {
