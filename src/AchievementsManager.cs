@@ -154,36 +154,36 @@ public class AchievementsManager : Singleton<AchievementsManager>
         Debug.Log("Got " + Iachievements.Length + " achievement instances");
         for (int i = 0; i < Iachievements.Length; i++)
         {
-            AchievementsManager.SocialAchievement tmp = new AchievementsManager.SocialAchievement();
-            tmp.id = Iachievements[i].id;
-            tmp.percentCompleted = Iachievements[i].percentCompleted;
+            AchievementsManager.SocialAchievement socialAchievement = new AchievementsManager.SocialAchievement();
+            socialAchievement.id = Iachievements[i].id;
+            socialAchievement.percentCompleted = Iachievements[i].percentCompleted;
 
-            tmp.lastReportedDate = Iachievements[i].lastReportedDate;
-            string GlobalID = SocialManager.instance.GetAchievementGlobalID(tmp.id);
+            socialAchievement.lastReportedDate = Iachievements[i].lastReportedDate;
+            string GlobalID = SocialManager.instance.GetAchievementGlobalID(socialAchievement.id);
             if (GlobalID == string.Empty)
                 continue;
-            tmp.myAchievement = achievements.Find(item =>
+            socialAchievement.myAchievement = achievements.Find(item =>
                         {
                             return item.GlobalID == GlobalID;
                         });
-            if (tmp.myAchievement == null)
+            if (socialAchievement.myAchievement == null)
                 continue;
 
             if (Iachievements[i].completed)
             {
-                tmp.state = AchievementState.UNLOCKED;
-                if (!tmp.myAchievement.rewardClaimed)
+                socialAchievement.state = AchievementState.UNLOCKED;
+                if (!socialAchievement.myAchievement.rewardClaimed)
                     _achievementsToClaim++;
             }
             else if (Iachievements[i].hidden)
             {
-                tmp.state = AchievementState.HIDDEN;
+                socialAchievement.state = AchievementState.HIDDEN;
             }
             else
             {
-                tmp.state = AchievementState.REVEALED;
+                socialAchievement.state = AchievementState.REVEALED;
             }
-			SyncedAchievements.Add( tmp );
+			SyncedAchievements.Add( socialAchievement );
         }
 
         if (OnAchievementsLoaded != null)
@@ -267,11 +267,11 @@ public class AchievementsManager : Singleton<AchievementsManager>
         Debug.Log(sceneName + ": is loaded");
         ProgressAchievement(AchievementsType.DriveDistance, (int)totalDistance, true);
 
-        float timeMeasu = Time.time;
-        totalTime += (timeMeasu - startTime);
-        startTime = timeMeasu;
-        int ticks = (int)totalTime / 60;
-        ProgressAchievement(AchievementsType.PlayMinutes, ticks, true);
+        float currentTime = Time.time;
+        totalTime += (currentTime - startTime);
+        startTime = currentTime;
+        int playedMinutes = (int)totalTime / 60;
+        ProgressAchievement(AchievementsType.PlayMinutes, playedMinutes, true);
 
 
         Save();
