@@ -41,7 +41,7 @@ namespace WelbeVel.IAP
         /// <summary>
         /// If clicked, the product is purchasing now
         /// </summary>
-        private bool onClick = false;
+        private bool isPurchasing = false;
         [Space]
         public OnProductPurchaseEvent onPurchase = new OnProductPurchaseEvent();
         public OnFailPurchaseProductEvent onFailPurchase = new OnFailPurchaseProductEvent();
@@ -57,7 +57,7 @@ namespace WelbeVel.IAP
             //add listeners to events in Singleton
             manager.onPurchase.AddListener(OnProductPurchase);
             manager.onFailPurchase.AddListener(OnFailPurchaseProduct);
-            manager.onUnrecognizedPurchase.AddListener((a, b) => { onClick = false; });
+            manager.onUnrecognizedPurchase.AddListener((a, b) => { isPurchasing = false; });
 
             if (readableNameText != null)
             {
@@ -71,9 +71,9 @@ namespace WelbeVel.IAP
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IAPProduct != null && onClick == false)
+            if (IAPProduct != null && isPurchasing == false)
             {
-                onClick = true;
+                isPurchasing = true;
                 Singleton<vg_IAPManagers>.instance.BuyProduct(IAPProduct);
             }
         }
@@ -82,19 +82,19 @@ namespace WelbeVel.IAP
         {
             if (IAPProduct == product)
             {
-                if (onPurchase != null && onClick)
+                if (onPurchase != null && isPurchasing)
                 {
                     onPurchase.Invoke(product);
                 }
 
                 ProductPurchase(product);
-                onClick = false;
+                isPurchasing = false;
             }
         }
 
         protected void OnFailPurchaseProduct(string errorMessage, vg_IAPManagers.IAPProduct product)
         {
-            if (IAPProduct == product && onClick)
+            if (IAPProduct == product && isPurchasing)
             {
                 if (onFailPurchase != null)
                 {
@@ -102,7 +102,7 @@ namespace WelbeVel.IAP
                 }
 
                 FailPurchaseProduct(errorMessage, product);
-                onClick = false;
+                isPurchasing = false;
             }
         }
 
